@@ -289,7 +289,7 @@ public class SpaceshipControl : MonoBehaviour {
 	public void Bounce(Vector3 hitNormal) {
 		animator.Stop();
 
-		Vector3 localNormal = transform.TransformDirection(hitNormal);
+		Vector3 localNormal = transform.InverseTransformDirection(hitNormal);
 		rotationX += localNormal.x*45f;
 		rotationY += hitNormal.y*45f;
 	}

@@ -107,6 +107,7 @@ namespace UnityEngine {
 		public Vector3 forward { get { return TransformDirection(Vector3.forward); } }
 		public Vector3 TransformDirection(Vector3 direction) { return Numerics.Vector3.Transform(direction, localRotation.value); }
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformDirection(Vector3 direction) { return Numerics.Vector3.Transform(direction, Numerics.Quaternion.Inverse(localRotation.value)); }
 	}
 
 	public class Rigidbody : Component {

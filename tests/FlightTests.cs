@@ -140,6 +140,16 @@ public class FlightTests {
 	}
 
 	[Fact]
+	public void BounceTurnsAwayFromTheWall() {
+		Fly(0.02f, 0f, 0f, 2f);
+		ship.Bounce(new Vector3(0f, 0f, 1f));
+		Assert.False(ship.animation["Fly"].enabled);
+		Fly(0.02f);
+		Near(0.71f, ship.transform.forward.x, 0.01f);
+		Near(0.71f, ship.transform.forward.z, 0.01f);
+	}
+
+	[Fact]
 	public void EnteringNegativeBordersTurnsTheShipBack() {
 		scene[1].tag = "Negative Borders";
 		Fly(0.02f);
