@@ -291,6 +291,6 @@ public class SpaceshipControl : MonoBehaviour {
 
 		Vector3 localNormal = transform.InverseTransformDirection(hitNormal);
 		rotationX += localNormal.x*45f;
-		rotationY += hitNormal.y*45f;
+		rotationY += localNormal.y*45f;
 	}
 }

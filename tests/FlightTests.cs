@@ -141,12 +141,13 @@ public class FlightTests {
 
 	[Fact]
 	public void BounceTurnsAwayFromTheWall() {
-		Fly(0.02f, 0f, 0f, 2f);
-		ship.Bounce(new Vector3(0f, 0f, 1f));
+		Fly(0.02f, 0f, 0f, 2f, -1f);
+		ship.Bounce(new Vector3(0f, -1f, 1f));
 		Assert.False(ship.animation["Fly"].enabled);
 		Fly(0.02f);
-		Near(0.71f, ship.transform.forward.x, 0.01f);
-		Near(0.71f, ship.transform.forward.z, 0.01f);
+		Near(0.69f, ship.transform.forward.x, 0.01f);
+		Near(0.23f, ship.transform.forward.y, 0.01f);
+		Near(0.69f, ship.transform.forward.z, 0.01f);
 	}
 
 	[Fact]
