@@ -168,19 +168,19 @@ public class SpaceshipControl : MonoBehaviour {
 		// Crossfade animations
 		if(!inBarrelRoll && !inScriptedManeuver) {
 			if(bankInput > 0.1f) {
-				animator.animation.CrossFade("BankRight");
+				animator.CrossFade("BankRight");
 			} else if(bankInput < -0.1f) {
-				animator.animation.CrossFade("BankLeft");
+				animator.CrossFade("BankLeft");
 			} else {
-				animator.animation.CrossFade("Fly");
+				animator.CrossFade("Fly");
 			}
 
 			if(speedChange > 0.1f) {
-				animator.animation.CrossFade("Boost");
+				animator.CrossFade("Boost");
 			} else if(speedChange < -0.1f) {
-				animator.animation.CrossFade("Brake");
+				animator.CrossFade("Brake");
 			} else {
-				animator.animation.CrossFade("NeutralEngine");
+				animator.CrossFade("NeutralEngine");
 			}
 		} else if(inBarrelRoll && IsAnimationOver(animator["BarrelRollRight"]) && IsAnimationOver(animator["BarrelRollLeft"])) {
 			inBarrelRoll = false;
